@@ -235,6 +235,44 @@ namespace L200XLibrary.Implementations {
         }
 
         /// <summary>
+        /// Text form of a data record: one value per CR-separated line, 59 lines in the same order
+        /// as the binary layout.
+        /// </summary>
+        public L200XRawDataModel ParseDataRecord(string stringRecord) {
+            var lines = stringRecord.Trim().Split('\r');
+            if (lines.Length < 59)
+                throw new Exception("Cannot parse incomplete L200X data record");
+            var model = new L200XRawDataModel();
+            int i;
+            for (i = 0; i < model.DetectorCounts.Length; i++)
+                model.DetectorCounts[i] = double.TryParse(lines[i], out var detector) ? detector : 0;
+            model.TransmittedPower = double.TryParse(lines[i++], out var transPower) ? transPower : 0;
+            model.SupplyVoltage = ushort.TryParse(lines[i++], out var tShort) ? tShort : (ushort)0;
+            model.AnalogInput1 = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.ReferencePower = double.TryParse(lines[i++], out transPower) ? transPower : 0;
+            model.Depth = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.Temperature = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.Year = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.Month = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.Day = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.Hour = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.Minute = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.Second = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.AnalogInput2 = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.EstimatedMeanDiameter = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.EstimatedConcentration = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.Humidity = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.AccelerometerX = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.AccelerometerY = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.AccelerometerZ = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.RawPressure_msw = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.RawPressure_lsw = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.AmbientLight = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            model.AnalogInput3 = ushort.TryParse(lines[i++], out tShort) ? tShort : (ushort)0;
+            return model;
+        }
+
+        /// <summary>
         /// Text form of a background record: one value per CR-separated line, 59 lines in the same
         /// order as the binary layout.
         /// </summary>

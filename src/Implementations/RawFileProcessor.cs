@@ -92,13 +92,13 @@ namespace L200XLibrary.Implementations {
                         // The same processed object is used for both models. The irregular-shape
                         // pass below overwrites the distribution, mean and total that this pass
                         // wrote.
-                        processed.ParticleSizeDistribution = _scatterProcessor.InvertRawToPSD(rawDataRecord, userBackground, factoryBackground, dcal, config.VCC, ParticleInversionType.Spherical, smoothingWindowWidthSteps: 50);
+                        processed.ParticleSizeDistribution = _scatterProcessor.InvertRawToPSD(rawDataRecord, userBackground, factoryBackground, dcal, config.VCC, ParticleInversionType.Spherical, iterations: 50);
                         processed.MeanDiameter = _scatterProcessor.ComputeMeanSize(processed.ParticleSizeDistribution);
                         processed.TotalConcentration = processed.ParticleSizeDistribution.Sum();
                         _textFileWriter.WriteProcessedRecordCSV(sphericalModelFilepath, processed);
                     }
                     if (options.IrregularShapeInversion) {
-                        processed.ParticleSizeDistribution = _scatterProcessor.InvertRawToPSD(rawDataRecord, userBackground, factoryBackground, dcal, config.VCC, ParticleInversionType.IrregularShape, smoothingWindowWidthSteps: 150);
+                        processed.ParticleSizeDistribution = _scatterProcessor.InvertRawToPSD(rawDataRecord, userBackground, factoryBackground, dcal, config.VCC, ParticleInversionType.IrregularShape, iterations: 150);
                         processed.MeanDiameter = _scatterProcessor.ComputeMeanSize(processed.ParticleSizeDistribution);
                         processed.TotalConcentration = processed.ParticleSizeDistribution.Sum();
                         _textFileWriter.WriteProcessedRecordCSV(irrgularShapeModelFilepath, processed);

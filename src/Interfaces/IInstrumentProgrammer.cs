@@ -4,8 +4,10 @@ using L200XLibrary.Models;
 namespace L200XLibrary.Interfaces
 {
     /// <summary>
-    /// Each setter returns false instead of throwing when the argument is rejected or the reply
-    /// does not confirm it.
+    /// Contract for sending sampling-schedule settings to an instrument over an open connection.
+    /// Each setter returns a bool for that single command, so a caller programming several settings
+    /// must check every result. Each setter returns false instead of throwing when the argument is
+    /// rejected or the reply does not confirm it.
     /// </summary>
     public interface IInstrumentProgrammer
     {
@@ -33,12 +35,18 @@ namespace L200XLibrary.Interfaces
 
         bool SetStartConditionData(IInstrumentConnection connection, int startConditionData);
 
+        /// <summary>
+        /// The start date is nullable, so a start condition can be set without a date.
+        /// </summary>
         bool SetStartConditionDate(IInstrumentConnection connection, DateTime? startConditionDate);
 
         bool SetStopCondition(IInstrumentConnection connection, StopConditionType stopCondition);
 
         bool SetStopConditionData(IInstrumentConnection connection, int stopConditionData);
 
+        /// <summary>
+        /// The stop date is nullable, so a stop condition can be set without a date.
+        /// </summary>
         bool SetStopConditionDate(IInstrumentConnection connection, DateTime? stopConditionDate);
 
         bool SetAutoStart(IInstrumentConnection connection, bool autostart);
