@@ -33,14 +33,15 @@ namespace AlvaLix
                     {
                         port.Open();
                         port.Write("\r");
-                        var received = ReadForOneSecond(port);
+                        var wanted = prompts.Concat(sleepingStrings).ToArray();
+                        var received = ReadForAboutASecond(port, wanted);
                         if (!prompts.Any(received.Contains) && sleepingStrings.Any(received.Contains))
                         {
                             port.Write(new byte[] { 3 }, 0, 1);
                             Thread.Sleep(500);
                             port.Write(new byte[] { 3 }, 0, 1);
                             port.Write("\r");
-                            received = ReadForOneSecond(port);
+                            received = ReadForAboutASecond(port, prompts);
                         }
                         if (prompts.Any(received.Contains))
                         {
@@ -56,11 +57,14 @@ namespace AlvaLix
             return false;
         }
 
-        private static string ReadForOneSecond(SerialPort port)
+        /// <summary>
+        /// Reads for up to a second and a half, less once one of the wanted strings has arrived.
+        /// </summary>
+        private static string ReadForAboutASecond(SerialPort port, string[] wanted)
         {
             var received = "";
-            var end = DateTime.Now.AddSeconds(1);
-            while (DateTime.Now < end)
+            var end = DateTime.Now.AddSeconds(1.5);
+            while (DateTime.Now < end && !wanted.Any(received.Contains))
             {
                 try { received += (char)port.ReadChar(); }
                 catch (TimeoutException) { }
