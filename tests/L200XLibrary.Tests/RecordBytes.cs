@@ -56,6 +56,11 @@ namespace L200XLibrary.Tests
             return Words(id, words);
         }
 
+        public static L200XBackgroundScatterModel Scatter(double ring, double transmitted, double reference)
+        {
+            return new L200XBackgroundScatterModel { DetectorCounts = Enumerable.Repeat(ring, 36).ToArray(), TransmittedPower = transmitted, ReferencePower = reference };
+        }
+
         public static L200XRawDataModel DataRecord(int seed)
         {
             var record = new L200XRawDataModel

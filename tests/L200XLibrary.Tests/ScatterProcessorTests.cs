@@ -11,11 +11,6 @@ namespace L200XLibrary.Tests
     {
         private readonly ScatterProcessor _processor = new ScatterProcessor();
 
-        private static L200XBackgroundScatterModel Scatter(double ring, double transmitted, double reference)
-        {
-            return new L200XBackgroundScatterModel { DetectorCounts = Enumerable.Repeat(ring, 36).ToArray(), TransmittedPower = transmitted, ReferencePower = reference };
-        }
-
         private static double[,] Kernel(ParticleInversionType model)
         {
             var name = model == ParticleInversionType.Spherical ? "_sphericalKernel" : "_irregularShapeKernel";
@@ -25,8 +20,8 @@ namespace L200XLibrary.Tests
         [Fact]
         public void TransmissionAndBeamAttenuation()
         {
-            var data = Scatter(0, 2000, 4000);
-            var background = Scatter(0, 1000, 1000);
+            var data = RecordBytes.Scatter(0, 2000, 4000);
+            var background = RecordBytes.Scatter(0, 1000, 1000);
             Assert.Equal(0.5, _processor.ComputeOpticalTransmission(data, background), 12);
             Assert.Equal(13.8629, _processor.ComputeBeamAttenuation(data, background, 0.05), 4);
             Assert.Equal(13.8629, _processor.ComputeBeamAttenuation(0.5, 0.05), 4);
@@ -37,7 +32,7 @@ namespace L200XLibrary.Tests
         {
             // r = 2 and tau = 0.5: (1000 / 10 / 0.5 - 200 / 10 * 2) = 160, times dcal, times 4000 / 2000, over 64.
             var dcal = Enumerable.Range(1, 36).Select(x => (double)x).ToArray();
-            var cscat = _processor.CorrectScatter(Scatter(1000, 1000, 2000), Scatter(200, 1000, 1000), Scatter(0, 0, 4000), dcal, 64);
+            var cscat = _processor.CorrectScatter(RecordBytes.Scatter(1000, 1000, 2000), RecordBytes.Scatter(200, 1000, 1000), RecordBytes.Scatter(0, 0, 4000), dcal, 64);
             Assert.Equal(dcal.Select(x => 5 * x), cscat.Select(x => Math.Round(x, 9)));
         }
 
