@@ -98,7 +98,7 @@ namespace L200XLibrary.Tests
             return Path.Combine(folder, name);
         }
 
-        private static void Put(byte[] record, int offset, ushort value)
+        public static void Put(byte[] record, int offset, ushort value)
         {
             record[offset] = (byte)(value >> 8);
             record[offset + 1] = (byte)value;
