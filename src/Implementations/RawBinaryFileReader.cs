@@ -27,44 +27,37 @@ namespace L200XLibrary.Implementations
         #region Methods
         public L200XBackgroundScatterModel GetUserBackground(string filename)
         {
-            using (var stream = File.OpenRead(filename))
-                return _dataRecordParser.GetUserBackgroundRecord(stream);
+            return Read(filename, _dataRecordParser.GetUserBackgroundRecord);
         }
 
         public L200XBackgroundScatterModel GetFactoryBackground(string filename)
         {
-            using (var stream = File.OpenRead(filename))
-                return _dataRecordParser.GetFactoryBackgroundRecord(stream);
+            return Read(filename, _dataRecordParser.GetFactoryBackgroundRecord);
         }
 
         public L200XConfigModel GetConfigurationRecord(string filename)
         {
-            using (var stream = File.OpenRead(filename))
-                return _dataRecordParser.GetConfigurationRecord(stream);
+            return Read(filename, _dataRecordParser.GetConfigurationRecord);
         }
 
         public L200XCoeffModel GetCoefficientRecord(string filename)
         {
-            using (var stream = File.OpenRead(filename))
-                return _dataRecordParser.GetCoefficientRecord(stream);
+            return Read(filename, _dataRecordParser.GetCoefficientRecord);
         }
 
         public double[] GetDCALRecord(string filename)
         {
-            using (var stream = File.OpenRead(filename))
-                return _dataRecordParser.GetDCALRecord(stream);
+            return Read(filename, _dataRecordParser.GetDCALRecord);
         }
 
         public double[] GetTARecord(string filename)
         {
-            using (var stream = File.OpenRead(filename))
-                return _dataRecordParser.GetTARecord(stream);
+            return Read(filename, _dataRecordParser.GetTARecord);
         }
 
         public double[] GetTVRecord(string filename)
         {
-            using (var stream = File.OpenRead(filename))
-                return _dataRecordParser.GetTVRecord(stream);
+            return Read(filename, _dataRecordParser.GetTVRecord);
         }
 
         public int GetNumberOfDataRecords(string filename)
@@ -98,6 +91,12 @@ namespace L200XLibrary.Implementations
                 }
             }
             return records;
+        }
+
+        private T Read<T>(string filename, Func<Stream, T> read)
+        {
+            using (var stream = File.OpenRead(filename))
+                return read(stream);
         }
         #endregion
     }

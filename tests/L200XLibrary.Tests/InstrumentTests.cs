@@ -88,7 +88,7 @@ namespace L200XLibrary.Tests
         }
 
         [Fact]
-        public void DumpReturnsTheStoredRawFile()
+        public async System.Threading.Tasks.Task DumpReturnsTheStoredRawFile()
         {
             var connection = Connect();
             var programmer = new InstrumentProgrammer(_commandSender);
@@ -105,7 +105,7 @@ namespace L200XLibrary.Tests
             {
                 Assert.Equal(32, parser.GetConfigurationRecord(stream).MeasurementsPerAverage);
                 Assert.NotNull(parser.GetUserBackgroundRecord(stream));
-                Assert.Equal(DateTime.Now.Year, parser.GetRawDataRecord(stream).Result.Year);
+                Assert.Equal(DateTime.Now.Year, (await parser.GetRawDataRecord(stream)).Year);
             }
             Assert.Equal(0, bytes.Length % 120);
             connection.Close();
