@@ -23,19 +23,12 @@ namespace L200XLibrary.Tests
             Assert.Equal(new double[] { 1, 2, 0, 0 }, reader.GetTVRecord(path).Take(4));
             Assert.Equal(6, reader.GetTARecord(path)[29]);
 
-            var percent = 0.0;
-            var records = await reader.GetRawDataRecords(path, 3, 10, new Progress(x => percent = x));
+            var progress = new RecordBytes.Progress();
+            var records = await reader.GetRawDataRecords(path, 3, 10, progress);
             Assert.Equal(new ushort[] { 3, 4 }, records.Select(x => x.Second));
             Assert.Equal(RecordBytes.DataRecord(4).DetectorCounts, records[1].DetectorCounts);
-            Assert.Equal(20, percent);
+            Assert.Equal(new[] { 10.0, 20.0 }, progress.Reports);
             Assert.Empty(await reader.GetRawDataRecords(path, 5, 10));
-        }
-
-        private class Progress : System.IProgress<double>
-        {
-            private readonly System.Action<double> _report;
-            public Progress(System.Action<double> report) { _report = report; }
-            public void Report(double value) { _report(value); }
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -13,12 +12,6 @@ namespace L200XLibrary.Tests
 {
     public class RawFileProcessorTests
     {
-        private class Progress : IProgress<double>
-        {
-            public List<double> Reports = new List<double>();
-            public void Report(double value) { Reports.Add(value); }
-        }
-
         private static string Transmission(L200XRawDataModel record, L200XBackgroundScatterModel background)
         {
             return new ScatterProcessor().ComputeOpticalTransmission(record, background).ToString("0.000", CultureInfo.InvariantCulture);
@@ -32,7 +25,7 @@ namespace L200XLibrary.Tests
             RecordBytes.WriteRawFile(source, records);
             var output = Path.Combine(Path.GetDirectoryName(source), "run");
             var processor = new RawFileProcessor(new RawBinaryFileReader(new DataRecordParser()), new TextFileWriter(), new ScatterProcessor(), new DataRecordProcessor());
-            var progress = new Progress();
+            var progress = new RecordBytes.Progress();
             var options = new FileProcConfig { SourceFilePath = source, OutputFilePathAndBaseName = output, SphericalInversion = true,
                 IrregularShapeInversion = true, StartingIndex = 0, EndingIndex = -1, DataRecordBufferLength = 3, PercentageComplete = progress };
 

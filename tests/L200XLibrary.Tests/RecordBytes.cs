@@ -91,6 +91,15 @@ namespace L200XLibrary.Tests
                 new RawBinaryFileWriter().WriteRawDataRecord(path, record);
         }
 
+        /// <summary>
+        /// Records every report as it comes, on the caller's thread.
+        /// </summary>
+        public class Progress : IProgress<double>
+        {
+            public System.Collections.Generic.List<double> Reports = new System.Collections.Generic.List<double>();
+            public void Report(double value) { Reports.Add(value); }
+        }
+
         public static string TempPath(string name)
         {
             var folder = Path.Combine(Path.GetTempPath(), "L200XTests", Guid.NewGuid().ToString("N"));
