@@ -45,7 +45,6 @@ namespace L200XExample
             Console.WriteLine($"Woken, status: {connection.Status}");
 
             var rawFile = outputBase + ".RBN";
-            File.Delete(rawFile);
             new RawBinaryFileWriter().WriteBytes(rawFile, commandSender.SendBinaryResponseCommand(connection, "dump"));
             Console.WriteLine($"Raw file: {rawFile}");
 

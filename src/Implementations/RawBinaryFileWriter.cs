@@ -12,9 +12,7 @@ namespace L200XLibrary.Implementations
     {
         public void WriteBytes(string filename, byte[] bytes)
         {
-            // OpenOrCreate does not truncate, so writing fewer bytes than an existing file leaves
-            // its old tail in place.
-            using (FileStream stream = new FileStream(filename, FileMode.OpenOrCreate))
+            using (FileStream stream = new FileStream(filename, FileMode.Create))
             {
                 stream.Write(bytes, 0, bytes.Length);
             }

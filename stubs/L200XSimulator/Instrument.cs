@@ -73,7 +73,8 @@ namespace L200XSimulator
         }
 
         /// <summary>
-        /// A line ends at CR and LF is ignored; Ctrl-C stops a running sample program at any time.
+        /// A line ends at CR and LF is ignored; while sampling each line gets the sleeping string, and
+        /// Ctrl-C stops a running sample program at any time.
         /// </summary>
         public void Run()
         {
@@ -104,7 +105,10 @@ namespace L200XSimulator
             lock (_lock)
             {
                 if (_sampling)
+                {
+                    SendLine(SleepingString);
                     return;
+                }
                 SendLine(line);
                 if (_awaiting == "zd")
                 {

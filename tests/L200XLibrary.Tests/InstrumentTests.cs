@@ -99,7 +99,9 @@ namespace L200XLibrary.Tests
 
             var bytes = _commandSender.SendBinaryResponseCommand(connection, "dump");
             var path = RecordBytes.TempPath("dump.RBN");
+            File.WriteAllBytes(path, new byte[bytes.Length + 1000]);
             new RawBinaryFileWriter().WriteBytes(path, bytes);
+            Assert.Equal(bytes, File.ReadAllBytes(path));
             var parser = new DataRecordParser();
             using (var stream = File.OpenRead(path))
             {
@@ -190,11 +192,14 @@ namespace L200XLibrary.Tests
         public void RunsTheSampleProgramAndWakesTheInstrument()
         {
             var connection = Connect();
-            Assert.True(new InstrumentProgrammer(_commandSender).RunSampleProgram(connection));
+            var programmer = new InstrumentProgrammer(_commandSender);
+            Assert.True(programmer.SetSampleInterval(connection, 5));
+            Assert.True(programmer.RunSampleProgram(connection));
             Assert.Equal(ConnectionStatus.SampleProgramRunning, connection.Status);
-            Thread.Sleep(1500);
+            Thread.Sleep(1000);
             connection.Initialize();
             Assert.Equal(ConnectionStatus.Open, connection.Status);
+            Assert.True(programmer.SetSampleInterval(connection, 1));
             connection.Close();
         }
 
