@@ -41,8 +41,9 @@ namespace L200XLibrary.Implementations {
         }
 
         /// <summary>
-        /// Resends the command up to 3 times until the instrument echoes it exactly, then collects
-        /// raw bytes up to the "[END" marker, which is excluded from the result.
+        /// Resends the command up to 3 times until the instrument echoes it exactly, and throws if
+        /// it never does; then collects raw bytes up to the "[END" marker, which is excluded from
+        /// the result.
         /// </summary>
         public byte[] SendBinaryResponseCommand(IInstrumentConnection connection, string command) {
             byte[] response;
@@ -55,6 +56,8 @@ namespace L200XLibrary.Implementations {
                         throw new Exception("Command Prompt was not found.");
                     connection.Write(command + _lineEnding + _lineEnding);
                 }
+                if (!line.Equals(command))
+                    throw new Exception("Command echo was not found.");
                 var endBytes = "[END".Select(c => (byte)c).ToList();
                 response = ReadBytesUntilToken(connection, endBytes, int.MaxValue);
             }

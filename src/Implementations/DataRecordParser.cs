@@ -346,9 +346,9 @@ namespace L200XLibrary.Implementations {
             var model = new L200XConfigModel();
             // BinaryReader reads little-endian, so every multi-byte field is swapped; reading
             // starts at offset 0, so the ID bytes come first in the name.
-            using (var reader = new BinaryReader(new MemoryStream(byteRecord))) {
-                // ReadChars uses UTF-8 decoding by default, so the 20 characters can take more
-                // than 20 bytes if non-ASCII bytes appear.
+            using (var reader = new BinaryReader(new MemoryStream(byteRecord), System.Text.Encoding.ASCII)) {
+                // ASCII decoding takes one byte per character, so each text field is exactly 20
+                // bytes even when non-ASCII bytes appear.
                 model.Name = new string(reader.ReadChars(20));
                 model.SerialNumber = SwapBytes(reader.ReadInt16());
                 model.FirmwareVersion = SwapBytes(reader.ReadInt16());

@@ -33,7 +33,7 @@ namespace L200XLibrary.Implementations
             {
                 // If DateTime.ToString rejects the configured format, the method returns false
                 // without sending anything.
-                timeString = date.ToString(L200XConfigurationSettings.TimeFormat);
+                timeString = date.ToString(L200XConfigurationSettings.TimeFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -82,7 +82,7 @@ namespace L200XLibrary.Implementations
             // The reply is capped at one line. Status moves to SampleProgramRunning only after
             // that line confirms that sampling started.
             List<string> result = _commandSender.Send(connection, "GO", 1);
-            if (!result[0].Contains("Starting sampling"))
+            if (!(result.FirstOrDefault() ?? "").Contains("Starting sampling"))
                 return false;
 
             connection.SampleProgramIsRunning(true);
@@ -100,7 +100,7 @@ namespace L200XLibrary.Implementations
             List<string> result = _commandSender.Send(connection, "OM " + samplingMode.ToString("d"), Int32.MaxValue);
             // Only the first run of digits in the first reply line is compared. A reply without
             // digits gives an empty string, which fails to parse and returns false.
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, (int)samplingMode); 
         }
 
@@ -111,7 +111,7 @@ namespace L200XLibrary.Implementations
                 return false;
 
             List<string> result = _commandSender.Send(connection, "MA " + sampleAverage.ToString(), Int32.MaxValue);
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, sampleAverage);
         }
 
@@ -121,7 +121,7 @@ namespace L200XLibrary.Implementations
                 return false;
 
             List<string> result = _commandSender.Send(connection, "SI " + sampleInterval.ToString(), Int32.MaxValue);
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, sampleInterval);
         }
 
@@ -131,7 +131,7 @@ namespace L200XLibrary.Implementations
                 return false;
 
             List<string> result = _commandSender.Send(connection, "SB " + samplesPerBurst.ToString(), Int32.MaxValue);
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, samplesPerBurst);
         }
 
@@ -141,7 +141,7 @@ namespace L200XLibrary.Implementations
                 return false;
 
             List<string> result = _commandSender.Send(connection, "BI " + burstInterval.ToString(), Int32.MaxValue);
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, burstInterval);
         }
 
@@ -151,7 +151,7 @@ namespace L200XLibrary.Implementations
                 return false;
 
             List<string> result = _commandSender.Send(connection, "ST " + startCondition.ToString("d"), Int32.MaxValue);
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, (int)startCondition);
         }
 
@@ -162,7 +162,7 @@ namespace L200XLibrary.Implementations
                 return false;
 
             List<string> result = _commandSender.Send(connection, "TD " + startConditionData.ToString(), Int32.MaxValue);
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, startConditionData);
         }
 
@@ -185,7 +185,7 @@ namespace L200XLibrary.Implementations
             // This uses the same TD command as SetStartConditionData, but with a date string.
             // Success means the reply repeats that string.
             List<string> result = _commandSender.Send(connection, "TD " + timeString, Int32.MaxValue);
-            return result[0].Contains(timeString);
+            return (result.FirstOrDefault() ?? "").Contains(timeString);
         }
 
         public bool SetStopCondition(IInstrumentConnection connection, StopConditionType stopCondition)
@@ -194,7 +194,7 @@ namespace L200XLibrary.Implementations
                 return false;
 
             List<string> result = _commandSender.Send(connection, "SP " + stopCondition.ToString("d"), Int32.MaxValue);
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, (int)stopCondition);
         }
 
@@ -204,7 +204,7 @@ namespace L200XLibrary.Implementations
                 return false;
 
             List<string> result = _commandSender.Send(connection, "PD " + stopConditionData.ToString(), Int32.MaxValue);
-            string resultString = Regex.Match(result[0], @"\d+").Value;
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(resultString, stopConditionData);
         }
 
@@ -225,7 +225,7 @@ namespace L200XLibrary.Implementations
             // PD is shared with SetStopConditionData in the same way TD is shared for the start
             // condition.
             List<string> result = _commandSender.Send(connection, "PD " + timeString, Int32.MaxValue);
-            return result[0].Contains(timeString);
+            return (result.FirstOrDefault() ?? "").Contains(timeString);
         }
 
         public bool SetAutoStart(IInstrumentConnection connection, bool autostart)
@@ -236,12 +236,12 @@ namespace L200XLibrary.Implementations
             List<string> result = _commandSender.Send(connection, "AS " + autostartInt.ToString(), Int32.MaxValue);
             if (autostart)
             {
-                if(false == result[0].Contains("on"))
+                if(false == (result.FirstOrDefault() ?? "").Contains("on"))
                     return false;
             }
             else
             {
-                if (false == result[0].Contains("off"))
+                if (false == (result.FirstOrDefault() ?? "").Contains("off"))
                     return false;
             }
             return true;
@@ -255,10 +255,10 @@ namespace L200XLibrary.Implementations
 
             List<string> result = _commandSender.Send(connection, "pathlength " + pathlength.ToString(), Int32.MaxValue);
             // An ERROR reply fails before any digits are compared.
-            if (result[0].Contains("ERROR"))
+            if ((result.FirstOrDefault() ?? "").Contains("ERROR"))
                 return false;
 
-            string result1 = Regex.Match(result[0], @"\d+").Value;
+            string result1 = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
             return VerifyLineContaintsInt(result1, pathlength);
         }
 
@@ -269,12 +269,12 @@ namespace L200XLibrary.Implementations
             List<string> result = _commandSender.Send(connection, "bioblock " + autoOrOff, Int32.MaxValue);
             if (bioblock)
             {
-                if (false == result[0].Contains("Auto on"))
+                if (false == (result.FirstOrDefault() ?? "").Contains("Auto on"))
                     return false;
             }
             else
             {
-                if (false == result[0].Contains("Auto off"))
+                if (false == (result.FirstOrDefault() ?? "").Contains("Auto off"))
                     return false;
             }
             return true;

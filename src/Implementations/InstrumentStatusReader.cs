@@ -34,7 +34,7 @@ namespace L200XLibrary.Implementations {
             var response = _commandSender.Send(connection, "dt");
             var time = new DateTime();
             // Expects "label = time" on the first line; a missing part leaves DateTime default.
-            var timeString = response[0].Split('=');
+            var timeString = (response.FirstOrDefault() ?? "").Split('=');
             if (timeString.Length > 1)
                 DateTime.TryParseExact(timeString[1].Trim().Substring(0, 19), L200XConfigurationSettings.TimeFormat, CultureInfo.InvariantCulture,
                     DateTimeStyles.None, out time);
@@ -60,8 +60,8 @@ namespace L200XLibrary.Implementations {
             var response = _commandSender.Send(connection, "vin");
             var voltage = 0.0;
             // The first space-separated token is the voltage; an unparsable value gives 0.0.
-            var voltages = response[0].Split(' ');
-            if (voltages.Length > 0) double.TryParse(voltages[0], out voltage);
+            var voltages = (response.FirstOrDefault() ?? "").Split(' ');
+            if (voltages.Length > 0) double.TryParse(voltages[0], CultureInfo.InvariantCulture, out voltage);
             return voltage;
         }
         #endregion
@@ -103,8 +103,8 @@ namespace L200XLibrary.Implementations {
                             case "Memory": model.AvailibleMemory = (ulong)(ulong.TryParse(Regex.Match(lineArray[1], @"\d+").Value, out var tLong) ? tLong : 0); break;
                             // Defaults to 7 when the value cannot be parsed.
                             case "Endcap": model.EndcapConfiguration = (EndcapConfigurationType)(int.TryParse(lineArray[1], out tInt) ? tInt : 7); break;
-                            case "PATHLENGTH": model.EffectivePathlength_mm = double.TryParse(lineArray[1], out var tDouble) ? tDouble : 0; break;
-                            case "Firmware": model.FirmwareVersionDouble = double.TryParse(lineArray[1], out tDouble) ? tDouble : 0; break;
+                            case "PATHLENGTH": model.EffectivePathlength_mm = double.TryParse(lineArray[1], CultureInfo.InvariantCulture, out var tDouble) ? tDouble : 0; break;
+                            case "Firmware": model.FirmwareVersionDouble = double.TryParse(lineArray[1], CultureInfo.InvariantCulture, out tDouble) ? tDouble : 0; break;
                             default: break;
                         }
                 }

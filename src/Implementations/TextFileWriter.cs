@@ -111,44 +111,46 @@ namespace L200XLibrary.Implementations {
         /// </summary>
         public void WriteBGTFile(string filename, L200XBackgroundScatterModel backgroundRecord) {
             string currentDelimiter = _delimiter;
-            // The old delimiter is saved first and restored below. If an exception is thrown
-            // before the restore, the instance keeps ",\r\n" and every later CSV line is broken.
+            // The old delimiter is saved first and restored below, also when writing throws.
             _delimiter = ",\r\n"; //BGT format requires each value be on a new line
             var nfi = new NumberFormatInfo();
             nfi.NumberDecimalSeparator = ".";
-            using (StreamWriter stream = new StreamWriter(filename, false)) {
-                for (int i = 0; i < backgroundRecord.DetectorCounts.Length; i++) {
-                    // Detector counts are divided by 10 before they are written. For example, 1234
-                    // is written as "1.234000e+002". The other fields go out unscaled.
-                    WriteToFile(stream, (backgroundRecord.DetectorCounts[i] / 10.0).ToString("0.000000e+000", nfi));
+            try {
+                using (StreamWriter stream = new StreamWriter(filename, false)) {
+                    for (int i = 0; i < backgroundRecord.DetectorCounts.Length; i++) {
+                        // Detector counts are divided by 10 before they are written. For example, 1234
+                        // is written as "1.234000e+002". The other fields go out unscaled.
+                        WriteToFile(stream, (backgroundRecord.DetectorCounts[i] / 10.0).ToString("0.000000e+000", nfi));
+                    }
+                    WriteToFile(stream, backgroundRecord.TransmittedPower.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.SupplyVoltage.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.AnalogInput1.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.ReferencePower.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Depth.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Temperature.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Year.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Month.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Day.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Hour.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Minute.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Second.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.AnalogInput2.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.EstimatedMeanDiameter.ToString("0.000000e+000", nfi));
+                    // In this position the raw writer puts the estimated concentration. Here it holds
+                    // the effective pathlength, so the two layouts differ in this slot.
+                    WriteToFile(stream, backgroundRecord.EffectivePathlength.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.Humidity.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.AccelerometerX.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.AccelerometerY.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.AccelerometerZ.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.RawPressure_msw.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.RawPressure_lsw.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.AmbientLight.ToString("0.000000e+000", nfi));
+                    WriteToFile(stream, backgroundRecord.AnalogInput3.ToString("0.000000e+000", nfi), noDelimiter: true);
+                    stream.WriteLine();
                 }
-                WriteToFile(stream, backgroundRecord.TransmittedPower.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.SupplyVoltage.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.AnalogInput1.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.ReferencePower.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Depth.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Temperature.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Year.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Month.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Day.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Hour.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Minute.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Second.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.AnalogInput2.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.EstimatedMeanDiameter.ToString("0.000000e+000", nfi));
-                // In this position the raw writer puts the estimated concentration. Here it holds
-                // the effective pathlength, so the two layouts differ in this slot.
-                WriteToFile(stream, backgroundRecord.EffectivePathlength.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.Humidity.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.AccelerometerX.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.AccelerometerY.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.AccelerometerZ.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.RawPressure_msw.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.RawPressure_lsw.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.AmbientLight.ToString("0.000000e+000", nfi));
-                WriteToFile(stream, backgroundRecord.AnalogInput3.ToString("0.000000e+000", nfi), noDelimiter: true);
-                stream.WriteLine();
-                // The restore runs inside the using block, before the stream is disposed.
+            }
+            finally {
                 _delimiter = currentDelimiter;
             }
         }
@@ -158,32 +160,35 @@ namespace L200XLibrary.Implementations {
         /// </summary>
         public void WriteLOPFile(string filename, L200XSamplingConfigurationModel config) {
             string currentDelimiter = _delimiter;
-            // The delimiter is swapped only for the duration of this method. It is restored after
-            // the using block, so it is also left changed if writing throws.
+            // The delimiter is swapped only for the duration of this method, and restored also when
+            // writing throws.
             _delimiter = "\r\n";
-            using (StreamWriter stream = new StreamWriter(filename, false)) {
-                WriteToFile(stream, $"Effective Pathlength: {config.EffectivePathlength}");
-                WriteToFile(stream, $"BioBlock: {config.BioBlock}");
-                WriteToFile(stream, $"Settling Column: {config.SettlingColumn}");
-                WriteToFile(stream, $"Start Condition: {config.StartCondition}");
-                WriteToFile(stream, $"Start Condition Data: {config.StartConditionData}");
-                WriteToFile(stream, $"Stop Condition: {config.StopCondition}");
-                WriteToFile(stream, $"Stop Condition Data: {config.StopConditionData}");
-                WriteToFile(stream, $"Measurements Per Average: {config.MeasurementsPerAverage}");
-                WriteToFile(stream, $"Sample Interval: {config.SampleInterval}");
-                WriteToFile(stream, $"Sample Mode: {config.SampleMode}");
-                WriteToFile(stream, $"Samples Per Burst: {config.SamplesPerBurst}");
-                WriteToFile(stream, $"Burst Interval: {config.BurstInterval}");
-                WriteToFile(stream, $"Transmit Raw: {config.TransmitRaw}");
-                WriteToFile(stream, $"AutoStart: {config.AutoStart}");
-                WriteToFile(stream, $"External Sensor Power: {config.ExternalSensorPowerEnabled}");
-                WriteToFile(stream, $"External Sensor Warmup: {config.ExternalSensorWarmup}");
-                // The extra WriteLine leaves a blank line between the settings and the save date.
-                stream.WriteLine();
-                WriteToFile(stream, $"Date Saved: {System.DateTime.Now.ToString(L200XConfigurationSettings.TimeFormat)}"); //requires that the current system clock is set correctly
+            try {
+                using (StreamWriter stream = new StreamWriter(filename, false)) {
+                    WriteToFile(stream, $"Effective Pathlength: {config.EffectivePathlength}");
+                    WriteToFile(stream, $"BioBlock: {config.BioBlock}");
+                    WriteToFile(stream, $"Settling Column: {config.SettlingColumn}");
+                    WriteToFile(stream, $"Start Condition: {config.StartCondition}");
+                    WriteToFile(stream, $"Start Condition Data: {config.StartConditionData}");
+                    WriteToFile(stream, $"Stop Condition: {config.StopCondition}");
+                    WriteToFile(stream, $"Stop Condition Data: {config.StopConditionData}");
+                    WriteToFile(stream, $"Measurements Per Average: {config.MeasurementsPerAverage}");
+                    WriteToFile(stream, $"Sample Interval: {config.SampleInterval}");
+                    WriteToFile(stream, $"Sample Mode: {config.SampleMode}");
+                    WriteToFile(stream, $"Samples Per Burst: {config.SamplesPerBurst}");
+                    WriteToFile(stream, $"Burst Interval: {config.BurstInterval}");
+                    WriteToFile(stream, $"Transmit Raw: {config.TransmitRaw}");
+                    WriteToFile(stream, $"AutoStart: {config.AutoStart}");
+                    WriteToFile(stream, $"External Sensor Power: {config.ExternalSensorPowerEnabled}");
+                    WriteToFile(stream, $"External Sensor Warmup: {config.ExternalSensorWarmup}");
+                    // The extra WriteLine leaves a blank line between the settings and the save date.
+                    stream.WriteLine();
+                    WriteToFile(stream, $"Date Saved: {System.DateTime.Now.ToString(L200XConfigurationSettings.TimeFormat)}"); //requires that the current system clock is set correctly
+                }
             }
-
-            _delimiter = currentDelimiter;
+            finally {
+                _delimiter = currentDelimiter;
+            }
         }
 
         private void WriteToFile(StreamWriter stream, string value, bool noDelimiter = false) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -85,6 +86,41 @@ namespace L200XLibrary.Tests
             Assert.Equal(new[] { "12.00 V\r" }, _commandSender.Send(connection, "vin"));
             Assert.Equal(new[] { "Unknown command\r" }, _commandSender.Send(connection, "nonsense"));
             connection.Close();
+        }
+
+        [Fact]
+        public void AnInstrumentThatNeitherEchoesNorRepliesFailsEachCommand()
+        {
+            var connection = new SilentConnection();
+            var programmer = new InstrumentProgrammer(_commandSender);
+            var reader = new InstrumentStatusReader(_commandSender, new DataRecordParser());
+            Assert.Equal("Command echo was not found.", Assert.Throws<Exception>(() => _commandSender.SendBinaryResponseCommand(connection, "dump")).Message);
+            Assert.False(programmer.RunSampleProgram(connection));
+            Assert.False(programmer.SetSamplingMode(connection, SamplingModeType.Burst));
+            Assert.False(programmer.SetStartConditionDate(connection, DateTime.Now));
+            Assert.False(programmer.SetAutoStart(connection, true));
+            Assert.False(programmer.SetPathlength(connection, 10));
+            Assert.False(programmer.SetBioBlock(connection, true));
+            Assert.Equal(default(DateTime), reader.GetTime(connection));
+            Assert.Equal(0, reader.GetSupplyVoltage(connection));
+        }
+
+        /// <summary>
+        /// A line that answers every write with an empty line and the prompt.
+        /// </summary>
+        private class SilentConnection : IInstrumentConnection
+        {
+            private readonly Queue<string> _lines = new Queue<string>();
+            public event EventHandler StatusChanged { add { } remove { } }
+            public ConnectionStatus Status { get { return ConnectionStatus.Open; } }
+            public void Initialize() { }
+            public int Read(byte[] buffer, int offset, int numBytesToRead) { return 0; }
+            public string ReadLine() { return _lines.Dequeue(); }
+            public void Write(string str) { _lines.Enqueue("\r"); _lines.Enqueue(L200XConfigurationSettings.CommandPrompt + "\r"); }
+            public void Write(byte[] bytes) { }
+            public string GetName() { return ""; }
+            public void Close() { }
+            public void SampleProgramIsRunning(bool isRunning) { }
         }
 
         [Fact]
@@ -206,6 +242,8 @@ namespace L200XLibrary.Tests
         [Fact]
         public void ReadsStatusClockAndSupplyVoltage()
         {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var connection = Connect();
             var reader = new InstrumentStatusReader(_commandSender, new DataRecordParser());
             var clock = new DateTime(2030, 6, 7, 8, 9, 10);
@@ -221,6 +259,7 @@ namespace L200XLibrary.Tests
             Assert.Equal(12.0, reader.GetSupplyVoltage(connection));
             new InstrumentProgrammer(_commandSender).SetClock(connection, DateTime.Now);
             connection.Close();
+            CultureInfo.CurrentCulture = culture;
         }
 
         [Fact]

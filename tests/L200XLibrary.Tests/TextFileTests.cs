@@ -25,6 +25,16 @@ namespace L200XLibrary.Tests
             };
         }
 
+        /// <summary>
+        /// A record written after a failed file write still takes one line.
+        /// </summary>
+        private void AssertOneRawLine()
+        {
+            var path = RecordBytes.TempPath("after-failure.rtx");
+            _writer.WriteRawRecordCSV(path, RecordBytes.DataRecord(0));
+            Assert.Single(File.ReadAllLines(path));
+        }
+
         [Fact]
         public void ProcessedRecordsWrittenAsCsvReadBack()
         {
@@ -66,6 +76,9 @@ namespace L200XLibrary.Tests
             Assert.Equal(background.DetectorCounts, read.DetectorCounts);
             foreach (var property in typeof(L200XBackgroundScatterModel).GetProperties().Where(x => x.Name != "DetectorCounts"))
                 Assert.Equal(property.GetValue(background), property.GetValue(read));
+
+            Assert.ThrowsAny<IOException>(() => _writer.WriteBGTFile(RecordBytes.TempPath("missing/background.BGT"), background));
+            AssertOneRawLine();
         }
 
         [Fact]
@@ -88,6 +101,9 @@ namespace L200XLibrary.Tests
             var read = _reader.ReadLOPFile(path);
             foreach (var property in typeof(L200XSamplingConfigurationModel).GetProperties())
                 Assert.Equal(property.GetValue(config), property.GetValue(read));
+
+            Assert.ThrowsAny<IOException>(() => _writer.WriteLOPFile(RecordBytes.TempPath("missing/procedure.LOP"), config));
+            AssertOneRawLine();
         }
     }
 }
