@@ -25,12 +25,12 @@ namespace L200XLibrary.Implementations {
         /// Returns null when no record with this ID is found before the end of the stream.
         /// </summary>
         public async Task<L200XRawDataModel> GetRawDataRecord(Stream stream) {
-            var rawBytes = await FindRecordBytesAsync(stream, 56026);
+            var rawBytes = await FindRecordBytesAsync(stream, L200XFirmwareConstants.DATA_RecordID);
             return rawBytes == null ? null : ParseDataRecord(rawBytes);
         }
 
         public L200XConfigModel GetConfigurationRecord(Stream stream) {
-            var rawBytes = FindRecordBytes(stream, 19529);
+            var rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.CONFIG_RecordID);
             return rawBytes == null ? null : ParseConfigRecord(rawBytes);
         }
 
@@ -40,19 +40,19 @@ namespace L200XLibrary.Implementations {
         /// </summary>
         public L200XCoeffModel GetCoefficientRecord(Stream stream) {
             var model = new L200XCoeffModel();
-            var rawBytes = FindRecordBytes(stream, 52928);
+            var rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.HOUSEK_RecordID);
             if (rawBytes != null)
                 model = ParseCoeffRecord(rawBytes);
             return model;
         }
 
         public L200XBackgroundScatterModel GetUserBackgroundRecord(Stream stream) {
-            var rawBytes = FindRecordBytes(stream, 47820);
+            var rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.ZSCAT_RecordID);
             return rawBytes == null ? null : ParseBackgroundRecord(rawBytes);
         }
 
         public L200XBackgroundScatterModel GetFactoryBackgroundRecord(Stream stream) {
-            var rawBytes = FindRecordBytes(stream, 64428);
+            var rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.FZSCAT_RecordID);
             if (rawBytes != null)
                 return ParseBackgroundRecord(rawBytes);
             return null;
@@ -63,13 +63,13 @@ namespace L200XLibrary.Implementations {
         /// the rest, and null is returned unless both are found.
         /// </summary>
         public double[] GetTARecord(Stream stream) {
-            var rawBytes = FindRecordBytes(stream, 44047);
+            var rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.TA1_RecordID);
             if (rawBytes != null) {
                 // Both records must be read in this order because the search only moves forward
                 // through the stream.
                 var result = new double[L200XConfigurationSettings.NumberOfRings];
                 ParseTATVRecord(rawBytes, result, true);
-                rawBytes = FindRecordBytes(stream, 44274);
+                rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.TA2_RecordID);
                 if (rawBytes != null) {
                     ParseTATVRecord(rawBytes, result, false);
                     return result;
@@ -79,11 +79,11 @@ namespace L200XLibrary.Implementations {
         }
 
         public double[] GetTVRecord(Stream stream) {
-            var rawBytes = FindRecordBytes(stream, 49391);
+            var rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.TV1_RecordID);
             if (rawBytes != null) {
                 var result = new double[L200XConfigurationSettings.NumberOfRings];
                 ParseTATVRecord(rawBytes, result, true);
-                rawBytes = FindRecordBytes(stream, 49394);
+                rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.TV2_RecordID);
                 if (rawBytes != null) {
                     ParseTATVRecord(rawBytes, result, false);
                     return result;
@@ -93,7 +93,7 @@ namespace L200XLibrary.Implementations {
         }
 
         public double[] GetDCALRecord(Stream stream) {
-            var rawBytes = FindRecordBytes(stream, 44778);
+            var rawBytes = FindRecordBytes(stream, L200XFirmwareConstants.DCAL_RecordID);
             return rawBytes == null ? null : ParseDCALRecord(rawBytes);
         }
         #endregion
@@ -106,9 +106,9 @@ namespace L200XLibrary.Implementations {
         public async Task<byte[]> FindRecordBytesAsync(Stream stream, int recordID) {
             // The returned buffer still holds the 2-byte ID at offset 0, which is why the parsers
             // start converting at offset 2.
-            var buffer = new byte[120];
+            var buffer = new byte[L200XFirmwareConstants.RecordLength_bytes];
             var numIDBytes = sizeof(short);
-            var numRecordContentBytes = 120 - numIDBytes;
+            var numRecordContentBytes = L200XFirmwareConstants.RecordLength_bytes - numIDBytes;
             while (await stream.ReadAsync(buffer, 0, numIDBytes) == numIDBytes) {
                 // The ID is stored big-endian, so it is swapped before the comparison; for
                 // example, bytes 0xDA 0xDA give 56026.
@@ -127,9 +127,9 @@ namespace L200XLibrary.Implementations {
         /// record, so a later search continues from there.
         /// </summary>
         public byte[] FindRecordBytes(Stream stream, int recordID) {
-            var buffer = new byte[120];
+            var buffer = new byte[L200XFirmwareConstants.RecordLength_bytes];
             var numIDBytes = sizeof(short); // 2 bytes
-            var numRecordContentBytes = 120 - numIDBytes;
+            var numRecordContentBytes = L200XFirmwareConstants.RecordLength_bytes - numIDBytes;
             while (stream.Read(buffer, 0, numIDBytes) == numIDBytes) {
                 if (SwapBytes(BitConverter.ToInt16(buffer, 0)) == recordID &&
                     stream.Read(buffer, numIDBytes, numRecordContentBytes) == numRecordContentBytes)
@@ -151,7 +151,7 @@ namespace L200XLibrary.Implementations {
                     stream.Seek(-recordIDSize, SeekOrigin.Current);
                     return true;
                 }
-                stream.Seek(120 - recordIDSize, SeekOrigin.Current);
+                stream.Seek(L200XFirmwareConstants.RecordLength_bytes - recordIDSize, SeekOrigin.Current);
             }
             return false;
         }
@@ -162,7 +162,7 @@ namespace L200XLibrary.Implementations {
         /// follow in a fixed order that must match the record layout.
         /// </summary>
         public L200XRawDataModel ParseDataRecord(byte[] byteRecord) {
-            if (byteRecord.Length < 120)
+            if (byteRecord.Length < L200XFirmwareConstants.RecordLength_bytes)
                 throw new Exception("Cannot parse incomplete L200X data record");
             // The offset of 2 skips the record ID.
             var uints = ConvertByteArrayToUshort(byteRecord, sizeof(short));
@@ -201,7 +201,7 @@ namespace L200XLibrary.Implementations {
         /// effective pathlength here.
         /// </summary>
         public L200XBackgroundScatterModel ParseBackgroundRecord(byte[] byteRecord) {
-            if (byteRecord.Length < 120)
+            if (byteRecord.Length < L200XFirmwareConstants.RecordLength_bytes)
                 throw new Exception("Cannot parse incomplete L200X data record");
             var uints = ConvertByteArrayToUshort(byteRecord, sizeof(short));
             var model = new L200XBackgroundScatterModel();
@@ -315,7 +315,7 @@ namespace L200XLibrary.Implementations {
         /// floats, of which the first 17 are used.
         /// </summary>
         public L200XCoeffModel ParseCoeffRecord(byte[] byteRecord) {
-            if (byteRecord.Length < 120)
+            if (byteRecord.Length < L200XFirmwareConstants.RecordLength_bytes)
                 throw new Exception("Cannot parse incomplete L200X coefficients record");
             var floats = ConvertByteArrayToSingle(byteRecord, sizeof(short));
             var model = new L200XCoeffModel();
@@ -341,7 +341,7 @@ namespace L200XLibrary.Implementations {
         }
 
         public L200XConfigModel ParseConfigRecord(byte[] byteRecord) {
-            if (byteRecord.Length < 120)
+            if (byteRecord.Length < L200XFirmwareConstants.RecordLength_bytes)
                 throw new Exception("Cannot parse incomplete L200X configuration record");
             var model = new L200XConfigModel();
             // BinaryReader reads little-endian, so every multi-byte field is swapped; reading
@@ -394,16 +394,16 @@ namespace L200XLibrary.Implementations {
         /// </summary>
         public void ParseTATVRecord(byte[] byteRecord, double[] destination, bool firstRecord) {
             var floats = ConvertByteArrayToSingle(byteRecord, sizeof(short));
-            int sourceIndex, length;
+            int destinationIndex, length;
             if (firstRecord) {
-                sourceIndex = 0;
-                length = 29;
+                destinationIndex = 0;
+                length = L200XFirmwareConstants.NumTATVCoeffInFirstRecord;
             }
             else {
-                sourceIndex = 29;
-                length = destination.Length - 29;
+                destinationIndex = L200XFirmwareConstants.NumTATVCoeffInFirstRecord;
+                length = destination.Length - L200XFirmwareConstants.NumTATVCoeffInFirstRecord;
             }
-            Array.Copy(floats, 0, destination, sourceIndex, length);
+            Array.Copy(floats, 0, destination, destinationIndex, length);
         }
         #endregion
 
@@ -457,7 +457,7 @@ namespace L200XLibrary.Implementations {
         /// Raw readings above 40950 wrap to negative values; for example, 65535 becomes -1.
         /// </summary>
         private int Convert2SemiSignedInt(int value) {
-            if (value > 40950) value -= 65536; // handle L200X 2 semi-signed int instead of int
+            if (value > L200XFirmwareConstants.SemiSignedMax) value -= L200XFirmwareConstants.SemiSignedSubtract; // handle L200X 2 semi-signed int instead of int
             return value;
         }
         #endregion
