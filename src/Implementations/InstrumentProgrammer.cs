@@ -258,8 +258,8 @@ namespace L200XLibrary.Implementations
             if ((result.FirstOrDefault() ?? "").Contains("ERROR"))
                 return false;
 
-            string result1 = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
-            return VerifyLineContaintsInt(result1, pathlength);
+            string resultString = Regex.Match(result.FirstOrDefault() ?? "", @"\d+").Value;
+            return VerifyLineContaintsInt(resultString, pathlength);
         }
 
         public bool SetBioBlock(IInstrumentConnection connection, bool bioblock)

@@ -75,11 +75,11 @@ namespace L200XLibrary.Implementations {
                     if (lineArray.Length > 1)
                         switch (lineArray[0].Trim()) {
                             case "SN": model.SerialNumber = int.TryParse(lineArray[1], out var tInt) ? tInt : 0; break;
-                            // Enum fields use 99 as an out-of-range marker when parsing fails.
-                            case "OM": model.SampleMode = (SamplingModeType)(int.TryParse(lineArray[1], out tInt) ? tInt : 99); break;
-                            case "ST": model.StartCondition = (StartConditionType)(int.TryParse(lineArray[1], out tInt) ? tInt : 99); break;
+                            // Enum fields fall back to Undefined when parsing fails.
+                            case "OM": model.SampleMode = int.TryParse(lineArray[1], out tInt) ? (SamplingModeType)tInt : SamplingModeType.Undefined; break;
+                            case "ST": model.StartCondition = int.TryParse(lineArray[1], out tInt) ? (StartConditionType)tInt : StartConditionType.Undefined; break;
                             case "TD": model.StartConditionData = lineArray[1].Trim(); break;
-                            case "SP": model.StopCondition = (StopConditionType)(int.TryParse(lineArray[1], out tInt) ? tInt : 99); break;
+                            case "SP": model.StopCondition = int.TryParse(lineArray[1], out tInt) ? (StopConditionType)tInt : StopConditionType.Undefined; break;
                             case "PD": model.StopConditionData = lineArray[1].Trim(); break;
                             case "MA": model.MeasurementsPerAverage = ushort.TryParse(lineArray[1], out var tshort) ? tshort : (ushort)0; break;
                             case "SI": model.SampleInterval = ushort.TryParse(lineArray[1], out tshort) ? tshort : (ushort)0; break;
@@ -100,9 +100,8 @@ namespace L200XLibrary.Implementations {
                             case "Switch": model.ExternalSwitch = lineArray[1].Contains("1"); break;
                             // Keeps only the first run of digits, so units or labels around the
                             // number are ignored.
-                            case "Memory": model.AvailibleMemory = (ulong)(ulong.TryParse(Regex.Match(lineArray[1], @"\d+").Value, out var tLong) ? tLong : 0); break;
-                            // Defaults to 7 when the value cannot be parsed.
-                            case "Endcap": model.EndcapConfiguration = (EndcapConfigurationType)(int.TryParse(lineArray[1], out tInt) ? tInt : 7); break;
+                            case "Memory": model.AvailibleMemory = ulong.TryParse(Regex.Match(lineArray[1], @"\d+").Value, out var tLong) ? tLong : 0; break;
+                            case "Endcap": model.EndcapConfiguration = int.TryParse(lineArray[1], out tInt) ? (EndcapConfigurationType)tInt : EndcapConfigurationType.Undefined; break;
                             case "PATHLENGTH": model.EffectivePathlength_mm = double.TryParse(lineArray[1], CultureInfo.InvariantCulture, out var tDouble) ? tDouble : 0; break;
                             case "Firmware": model.FirmwareVersionDouble = double.TryParse(lineArray[1], CultureInfo.InvariantCulture, out tDouble) ? tDouble : 0; break;
                             default: break;
