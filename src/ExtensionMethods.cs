@@ -75,8 +75,7 @@ namespace L200XLibrary
             {
                 output = L200XFirmwareConstants.GetSecondsToAquireMeasurementAverage(config.MeasurementsPerAverage);
                 output += (config.WillBioBlockRunBetweenSamples() ? L200XFirmwareConstants.BioBlockActualOperatingSeconds : 0);
-                // add second for shutting down
-                output++; // add second for shutting down
+                output += L200XFirmwareConstants.ShutDownTime_sec; // add second for shutting down
             }
             else
             {

@@ -81,7 +81,7 @@ namespace L200XLibrary.Utilities
             {
                 // The bio-block adds 3 seconds at its current. With the defaults that is 3 × 250 /
                 // 3600 ≈ 0.21 mAh per sample.
-                chargePerSample_mAh += 3 * CurrentFromBioBlock_mA / 3600;
+                chargePerSample_mAh += L200XFirmwareConstants.BioBlockWarmupSeconds * CurrentFromBioBlock_mA / 3600;
             }
 
             return chargePerSample_mAh;
@@ -111,9 +111,9 @@ namespace L200XLibrary.Utilities
             // twice. Adds 3 s of bio-block current plus 1.5 s at the sampling current.
             if (config.WillBioBlockRunBetweenBursts() && !config.WillBioBlockRunBetweenSamples())
             {
-                chargePerBurst_mAh += 3 * CurrentFromBioBlock_mA / 3600;
+                chargePerBurst_mAh += L200XFirmwareConstants.BioBlockWarmupSeconds * CurrentFromBioBlock_mA / 3600;
 
-                chargePerBurst_mAh += 1.5 * CurrentExecutingSample_mA / 3600;
+                chargePerBurst_mAh += L200XFirmwareConstants.BioBlockActualOperatingSeconds * CurrentExecutingSample_mA / 3600;
             }
 
             return chargePerBurst_mAh;
