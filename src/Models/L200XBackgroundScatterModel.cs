@@ -69,15 +69,15 @@ namespace L200XLibrary.Models
         /// multiply and truncate. Example: a 12.5 V supply stores 1250, and 1.25 V on an analog
         /// input stores 12500.
         /// </summary>
-        public double EffectivePathlength_mm { get { return EffectivePathlength / 100.0; } set { EffectivePathlength = (UInt16)(value * 100); } }
-        public double SupplyVoltage_volts { get { return SupplyVoltage / 100.0; } set { SupplyVoltage = (UInt16)(value * 100); } }
-        public double AnalogInput1_volts { get { return AnalogInput1 / 10000.0; } set { AnalogInput1 = (UInt16)(value * 10000); } }
-        public double AnalogInput2_volts { get { return AnalogInput2 / 10000.0; } set { AnalogInput2 = (UInt16)(value * 10000); } }
+        public double EffectivePathlength_mm { get { return EffectivePathlength / L200XFirmwareConstants.PathlengthMultiplier; } set { EffectivePathlength = (UInt16)(value * L200XFirmwareConstants.PathlengthMultiplier); } }
+        public double SupplyVoltage_volts { get { return SupplyVoltage / L200XFirmwareConstants.SupplyVoltgeMultiplier; } set { SupplyVoltage = (UInt16)(value * L200XFirmwareConstants.SupplyVoltgeMultiplier); } }
+        public double AnalogInput1_volts { get { return AnalogInput1 / L200XFirmwareConstants.AnalogInputMultiplier; } set { AnalogInput1 = (UInt16)(value * L200XFirmwareConstants.AnalogInputMultiplier); } }
+        public double AnalogInput2_volts { get { return AnalogInput2 / L200XFirmwareConstants.AnalogInputMultiplier; } set { AnalogInput2 = (UInt16)(value * L200XFirmwareConstants.AnalogInputMultiplier); } }
         /// <summary>
         /// Uses the same 1/10000 volt scale as the other analog inputs, so the largest
         /// representable value is 6.5535 V.
         /// </summary>
         public UInt16 AnalogInput3 { get; set; }
-        public double AnalogInput3_volts { get { return AnalogInput3/ 10000.0; } set { AnalogInput3 = (UInt16)(value * 10000); } }
+        public double AnalogInput3_volts { get { return AnalogInput3/ L200XFirmwareConstants.AnalogInputMultiplier; } set { AnalogInput3 = (UInt16)(value * L200XFirmwareConstants.AnalogInputMultiplier); } }
     }
 }

@@ -39,8 +39,8 @@ namespace L200XLibrary.Models
         /// thousandths (2.5 becomes 2500). Setters truncate, and values above 655.35 or 65.535 do
         /// not fit.
         /// </summary>
-        public double FullPathlength_mm { get { return FullPathlength / 100.0; } set { FullPathlength = (ushort)(value * 100); } }
-        public double FirmwareVersionDouble { get { return FirmwareVersion / 1000.0; } set { FirmwareVersion = (ushort)(value * 1000); } }
+        public double FullPathlength_mm { get { return FullPathlength / L200XFirmwareConstants.PathlengthMultiplier; } set { FullPathlength = (ushort)(value * L200XFirmwareConstants.PathlengthMultiplier); } }
+        public double FirmwareVersionDouble { get { return FirmwareVersion / L200XFirmwareConstants.FirmwareVersionMultiplier; } set { FirmwareVersion = (ushort)(value * L200XFirmwareConstants.FirmwareVersionMultiplier); } }
         #endregion
     }
 }

@@ -71,10 +71,10 @@ namespace L200XLibrary.Models
         /// Setters multiply and truncate: 12.5 V stores 1250, and 1.25 V on an analog input stores
         /// 12500. Analog inputs top out at 6.5535 V and the supply at 655.35 V.
         /// </summary>
-        public double SupplyVoltage_volts { get { return SupplyVoltage / 100.0; } set { SupplyVoltage = (ushort)(value * 100); } }
-        public double AnalogInput1_volts { get { return AnalogInput1 / 10000.0; } set { AnalogInput1 = (ushort)(value * 10000); } }
-        public double AnalogInput2_volts { get { return AnalogInput2 / 10000.0; } set { AnalogInput2 = (ushort)(value * 10000); } }
-        public double AnalogInput3_volts { get { return AnalogInput3 / 10000.0; } set { AnalogInput3 = (ushort)(value * 10000); } }
+        public double SupplyVoltage_volts { get { return SupplyVoltage / L200XFirmwareConstants.SupplyVoltgeMultiplier; } set { SupplyVoltage = (ushort)(value * L200XFirmwareConstants.SupplyVoltgeMultiplier); } }
+        public double AnalogInput1_volts { get { return AnalogInput1 / L200XFirmwareConstants.AnalogInputMultiplier; } set { AnalogInput1 = (ushort)(value * L200XFirmwareConstants.AnalogInputMultiplier); } }
+        public double AnalogInput2_volts { get { return AnalogInput2 / L200XFirmwareConstants.AnalogInputMultiplier; } set { AnalogInput2 = (ushort)(value * L200XFirmwareConstants.AnalogInputMultiplier); } }
+        public double AnalogInput3_volts { get { return AnalogInput3 / L200XFirmwareConstants.AnalogInputMultiplier; } set { AnalogInput3 = (ushort)(value * L200XFirmwareConstants.AnalogInputMultiplier); } }
         #endregion
     }
 }

@@ -46,6 +46,6 @@ namespace L200XLibrary.Models
         /// Stored in hundredths, so 12.5 becomes 1250. The cast truncates, and values above 655.35
         /// do not fit in UInt16.
         /// </summary>
-        public double EffectivePathlength_mm { get { return EffectivePathlength / 100.0; } set { EffectivePathlength = (UInt16)(value * 100); } }
+        public double EffectivePathlength_mm { get { return EffectivePathlength / L200XFirmwareConstants.PathlengthMultiplier; } set { EffectivePathlength = (UInt16)(value * L200XFirmwareConstants.PathlengthMultiplier); } }
     }
 }

@@ -15,6 +15,6 @@ namespace L200XLibrary.Models
         public double FirmwareVersionDouble { get; set; }
         public UInt16 SupplyVoltage { get; set; }
         public UInt64 AvailibleMemory { get; set; }
-        public double SupplyVoltage_volts { get { return SupplyVoltage / 100.0; } set { SupplyVoltage = (UInt16)(value * 100); } }
+        public double SupplyVoltage_volts { get { return SupplyVoltage / L200XFirmwareConstants.SupplyVoltgeMultiplier; } set { SupplyVoltage = (UInt16)(value * L200XFirmwareConstants.SupplyVoltgeMultiplier); } }
     }
 }
