@@ -69,7 +69,6 @@ namespace L200XLibrary.Implementations
             int counter = 0;
             for (; counter < L200XConfigurationSettings.NumberOfRings; counter++)
             {
-                // to match raw data counts
                 output.DetectorCounts[counter] = ParseDouble(lines[counter]) * 10;   // to match raw data counts
             }
             output.TransmittedPower = ParseDouble(lines[counter++]);

@@ -24,7 +24,8 @@ namespace L200XLibrary.Tests
     }
 
     /// <summary>
-    /// The instrument jobs, through the library's classes as a caller joins them.
+    /// Finds, programs and reads the instrument stand-in through the library's classes, as a
+    /// caller joins them.
     /// </summary>
     [Collection("Instrument")]
     public class InstrumentTests
